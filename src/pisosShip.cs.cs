@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class pisosShip : MonoBehaviour {
+
+    public Transform speedTr;
+
+    // Use this for initialization
+    void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+        // Each frame, this turns to face along speedTr's Euler angles, read as a direction vector.
+        transform.rotation = Quaternion.FromToRotation(Vector3.forward, speedTr.eulerAngles.normalized);
+    }
+
+    void FixedUpdate()
+    {
+
+    }
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class shieldTween : MonoBehaviour {
+
+    bool isDown;
+    float forceAmount;
+    Image im;
+    Color startColor;
+    // Use this for initialization
+    void Start () {
+        im = GetComponent<Image>();
+        startColor = im.color;
+    }
+	
+	// Update is called once per frame
+	void Update () {
+        // Alpha ping-pongs between 0.3 and 1 at one unit per second. The first rise starts from 0.
+        if (!isDown)
+        {
+            forceAmount += Time.deltaTime;
+            if (forceAmount >= 1)
+            {
+                isDown = !isDown;
+            }
+        }
+        else
+        {
+            forceAmount -= Time.deltaTime;
+            if (forceAmount <= 0.3f)
+            {
+                isDown = !isDown;
+            }
+        }
+        im.color = new Color(startColor.r, startColor.g, startColor.b, forceAmount);
+    }
+}
