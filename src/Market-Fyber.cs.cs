@@ -104,6 +104,7 @@ public class menuGame : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
+		transform.position += transform.forward * speed * Time.deltaTime;
         if (isStarted) {
 			// Fog closes in at 80 units per second until it is at most 2, and Max keeps it from
 			// going below 0.

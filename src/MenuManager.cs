@@ -199,17 +199,17 @@ public class MenuManager : MonoBehaviour
     public void btnSoundOnOff()
     {
         bool osound;
-        // This toggle uses the "pause" key: 0 turns the listener on and stores 1. The camera must
-        // be named "Main Camera" and have an AudioListener.
-        if (PlayerPrefs.GetInt("pause") == 0)
+        // This toggle uses the "sound" key that PlayerPrefsLoad reads: 0 turns the listener on and
+        // stores 1. The camera must be named "Main Camera" and have an AudioListener.
+        if (PlayerPrefs.GetInt("sound") == 0)
         {
-            PlayerPrefs.SetInt("pause", 1);
+            PlayerPrefs.SetInt("sound", 1);
             osound = true;
             ImageSoundButton.sprite = SoundEnabled;
         }
         else
         {
-            PlayerPrefs.SetInt("pause", 0);
+            PlayerPrefs.SetInt("sound", 0);
             osound = false;
             ImageSoundButton.sprite = SoundDisabled;
         }
