@@ -234,4 +234,136 @@ public class GameTests
         Play.Run("20");
         Assert.True(Camera.main.fieldOfView > 70);
     }
+
+    [Fact]
+    public void ButtonsPauseReplayAndEnterTheShop()
+    {
+        GameController gc = Play.Game();
+        Play.Run("call buttonsManager._btnPause");
+        Assert.Equal(0, Time.timeScale);
+        Play.Run("call buttonsManager._btnUnpause");
+        Assert.Equal(1, Time.timeScale);
+
+        Play.Run("call buttonsManager._btnReplayWithoutAds");
+        Assert.NotSame(gc, GameController.Instance);
+        Assert.Equal(0, Time.timeScale);
+
+        gc = GameController.Instance;
+        Play.Run("call buttonsManager._btnReplay", "call buttonsManager.SetAfterAds");
+        Assert.Same(gc, GameController.Instance);
+        Play.Run("call GBNHZshow.Show replay");
+        Assert.NotSame(gc, GameController.Instance);
+        Assert.Equal("game", Host.scene);
+
+        Play.Run("call buttonsManager._btnEnterShop");
+        Assert.Equal("menu", Host.scene);
+        Assert.True(Play.Shown("wndShop"));
+        Assert.False(Play.Shown("wndMenu"));
+    }
+
+    [Fact]
+    public void ExtraLifeCostsFourHundredFiftyCrystals()
+    {
+        GameController gc = Play.Game(("cristals", 449));
+        Play.Run("call GameController._amazonNewLife");
+        Assert.Equal(449, gc.cristals);
+        Assert.False(Play.Shown("countdown"));
+        gc.GimmeMoney(1);
+        Play.Run("call GameController._amazonNewLife", "1");
+        Assert.Equal(0, PlayerPrefs.GetInt("cristals"));
+        Assert.Equal("3", Play.Text("afterPauseText"));
+    }
+
+    [Fact]
+    public void DebugKeysMakeObstaclesSeeThroughAndBack()
+    {
+        GameController gc = Play.Game();
+        GameObject obstacle = GameObject.Find("obstacle");
+        Play.Run("hold E 1");
+        Assert.Same(gc.matOpacity, obstacle.GetComponent<MeshRenderer>().material);
+        Assert.False(obstacle.GetComponent<MeshCollider>().enabled);
+        Play.Run("hold S 1");
+        Assert.Same(gc.matStandartDif, obstacle.GetComponent<MeshRenderer>().material);
+        Assert.True(obstacle.GetComponent<MeshCollider>().enabled);
+    }
+
+    [Fact]
+    public void ShieldAndImmunityCountsAndEffects()
+    {
+        Play.Load("game", ("shieldValue", 2), ("immunityValue", 1));
+        GameController gc = GameController.Instance;
+        Assert.Equal(new[] { true, true, false }, gc.shieldElements.Select(e => e.activeSelf));
+        Assert.Equal(new[] { true, true, false }, gc.shieldElementsShop.Select(e => e.activeSelf));
+        Assert.Equal(new[] { true, false, false }, gc.immunityElements.Select(e => e.activeSelf));
+        Assert.Equal(new[] { true, false, false }, gc.immunityElementsShop.Select(e => e.activeSelf));
+        Play.Run("hold Q 1", "150");
+        float fog = RenderSettings.fogEndDistance;
+        Image shield = gc.shielEffect.GetComponent<Image>();
+        float alpha = shield.color.a;
+        Play.Run("20");
+        Assert.NotEqual(alpha, shield.color.a);
+        Assert.InRange(shield.color.a, 0.29f, 1.01f);
+        Assert.True(RenderSettings.fogEndDistance > fog);
+        Assert.NotEqual(Quaternion.identity, Object.FindObjectOfType<pisosShip>().transform.rotation);
+    }
+
+    [Fact]
+    public void BestScoreIsKeptWhenARunScoresLess()
+    {
+        GameController gc = Play.Game(("scoreTop", 999), ("scoreTop_0", 998));
+        Play.Run("hold A 40", "130");
+        Assert.True(Play.Shown("wndLose"));
+        Assert.Equal("999", Play.Text("scoreMaxLose"));
+        Assert.Equal(999, PlayerPrefs.GetInt("scoreTop"));
+        Assert.Equal(998, PlayerPrefs.GetInt("scoreTop_0"));
+    }
+
+    [Fact]
+    public void GetPartByTypeMapsTurnsLevelsAndStraights()
+    {
+        GameController gc = Play.Game();
+        Assert.Equal(GameController.SliderPart.hardDirect, gc.GetPartByType(true, false, true, true));
+        Assert.Equal(GameController.SliderPart.hardDown, gc.GetPartByType(false, true, true, true));
+        Assert.Equal(GameController.SliderPart.softDirect, gc.GetPartByType(true, true, false, true));
+        Assert.Equal(GameController.SliderPart.softDown, gc.GetPartByType(false, false, false, true));
+        Assert.Equal(GameController.SliderPart.directToDown, gc.GetPartByType(true, true, true, false));
+        Assert.Equal(GameController.SliderPart.downToDirect, gc.GetPartByType(false, true, false, false));
+        Assert.Equal(GameController.SliderPart.direct, gc.GetPartByType(false, false, true, false));
+    }
+
+    // Walks a long generated track: each piece fits the level the slide is on, level changes flip
+    // it, the biome changes only every biomCounterMax pieces, and buildings go beside turns.
+    [Fact]
+    public void TrackGeneratorKeepsPiecesOnTheirLevel()
+    {
+        GameController gc = Play.Game();
+        for (int i = 0; i < 300; i++) gc.SpawnBlock();
+        EndBlock piece = gc.player.currentTube.GetComponent<EndBlock>();
+        bool direct = true, mirrored = false;
+        int sinceBiome = 0;
+        Material biome = piece.GetComponent<MeshRenderer>().material;
+        var seen = new System.Collections.Generic.HashSet<GameController.SliderPart>();
+        while (piece.nextBlock != null)
+        {
+            EndBlock next = piece.nextBlock.GetComponent<EndBlock>();
+            GameController.SliderPart t = next.type;
+            seen.Add(t);
+            bool turn = t >= GameController.SliderPart.hardDirect, afterTurn = piece.type >= GameController.SliderPart.hardDirect;
+            if (t == GameController.SliderPart.directToDown || t == GameController.SliderPart.hardDirect || t == GameController.SliderPart.softDirect)
+                Assert.True(direct);
+            if (t == GameController.SliderPart.downToDirect || t == GameController.SliderPart.hardDown || t == GameController.SliderPart.softDown)
+                Assert.False(direct);
+            if (t == GameController.SliderPart.directToDown || t == GameController.SliderPart.downToDirect) direct = !direct;
+            if (turn) Assert.False(piece.buildings.gameObject.activeSelf);
+            if (afterTurn) Assert.False(next.buildings.gameObject.activeSelf);
+            mirrored |= next.transform.localScale.x < 0;
+            Material m = next.GetComponent<MeshRenderer>().material;
+            if (m != biome) Assert.True(sinceBiome >= gc.biomCounterMax - 1);
+            if (m != biome) sinceBiome = 0; else sinceBiome++;
+            biome = m;
+            piece = next;
+        }
+        Assert.True(mirrored);
+        Assert.Equal(7, seen.Count);
+    }
 }
