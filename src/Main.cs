@@ -47,6 +47,7 @@ public static class Program
 
         Transform ui = Obj("Canvas").transform;
         menu.shadow = Obj("shadow", ui).AddComponent<Image>();
+        menu.shadow.color = new Color(0, 0, 0, 0);
         menu.wndMenu = Obj("wndMenu", ui);
         menu.normalModText = Label("scoreTop_0", menu.wndMenu.transform);
         menu.twirlModText = Label("scoreTop_1", menu.wndMenu.transform);
@@ -136,6 +137,7 @@ public static class Program
         gc.shieldElementsShop = Elements("shield", shop.transform);
         gc.immunityElementsShop = Elements("immunity", shop.transform);
         gc.shadow = Obj("shadow", ui).AddComponent<Image>();
+        gc.shadow.color = new Color(0, 0, 0, 1);
         gc.shielEffect = Obj("shielEffect", ui);
         gc.shielEffect.AddComponent<Image>();
         gc.shielEffect.AddComponent<shieldTween>();

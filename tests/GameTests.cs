@@ -89,6 +89,7 @@ public class GameTests
         Assert.True(gc.score > 10);
         Assert.True(gc.player.speed > 10);
         Assert.True(gc.shadow.color.a <= 0);
+        Assert.NotEqual(Quaternion.identity, gc.player.ship.rotation);
         Assert.Equal(gc.score.ToString(), Play.Text("scoreCount"));
     }
 
