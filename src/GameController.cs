@@ -418,13 +418,16 @@ public class GameController : MonoBehaviour
 
     public void _amazonNewLife()
     {
-        // An extra life costs 450 crystals; with fewer, nothing happens. It resumes through the
-        // normal countdown.
+        // An extra life costs 450 crystals; with fewer, nothing happens. A fresh model replaces the
+        // crashed one and the run resumes through the normal countdown.
         if (cristals >= 450)
         {
             cristals -= 450;
             PlayerPrefs.SetInt("cristals", cristals);
             PlayerPrefs.Save();
+            GimmeMoney(0);
+            Destroy(player.ship.gameObject);
+            SpawnPlayer();
             AfterPause();
         }
     }
@@ -710,8 +713,8 @@ public class GameController : MonoBehaviour
                 go.transform.localRotation = Quaternion.identity;
             }
             if (UnityEngine.Random.Range(0f, 1f) < 0.4f) {
-                // Random.Range(int,int) excludes the upper bound, so the lane is only -1 or 0.
-                itemRandomLine = UnityEngine.Random.Range(-1, 1);
+                // Random.Range(int,int) excludes the upper bound, so the lane is -1, 0 or 1.
+                itemRandomLine = UnityEngine.Random.Range(-1, 2);
             }
         }
     }

@@ -63,8 +63,8 @@ public class menuGame : MonoBehaviour {
 	void Start () {
 		alpha = 0;
 		speed = 15;
-		idSkin = PlayerPrefs.GetInt ("idSkin", 0);
-		idCar = PlayerPrefs.GetInt ("idCar", 0);
+		isSkinSelected = idSkin = PlayerPrefs.GetInt ("idSkin", 0);
+		isCarSelected = idCar = PlayerPrefs.GetInt ("idCar", 0);
 		// Saved ids are used directly as indices and must stay within skinMaterials and cars.
 		skin.material = skinMaterials[idSkin];
         for (int i = 0; i < cars.Length; i++) {

@@ -11,8 +11,8 @@ public class pisosShip : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        // Each frame, this turns to face along speedTr's Euler angles, read as a direction vector.
-        transform.rotation = Quaternion.FromToRotation(Vector3.forward, speedTr.eulerAngles.normalized);
+        // Each frame, this turns to face along speedTr's heading.
+        transform.rotation = Quaternion.FromToRotation(Vector3.forward, speedTr.forward);
     }
 
     void FixedUpdate()

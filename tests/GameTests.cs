@@ -270,9 +270,15 @@ public class GameTests
         Assert.Equal(449, gc.cristals);
         Assert.False(Play.Shown("countdown"));
         gc.GimmeMoney(1);
-        Play.Run("call GameController._amazonNewLife", "1");
+        Play.Run("hold A 40", "120", "call GameController._amazonNewLife", "1");
         Assert.Equal(0, PlayerPrefs.GetInt("cristals"));
+        Assert.Equal("0", gc.cristalsCountLose.text);
         Assert.Equal("3", Play.Text("afterPauseText"));
+        Play.Run("130");
+        Assert.False(gc.player.isDead);
+        Assert.True(gc.player.pc.waterParticle.activeSelf);
+        Play.Run("hold A 40");
+        Assert.True(gc.isEndGame);
     }
 
     [Fact]
@@ -306,6 +312,7 @@ public class GameTests
         Assert.InRange(shield.color.a, 0.29f, 1.01f);
         Assert.True(RenderSettings.fogEndDistance > fog);
         Assert.NotEqual(Quaternion.identity, Object.FindObjectOfType<pisosShip>().transform.rotation);
+        Assert.True(Vector3.Distance(gc.player.transform.forward, Object.FindObjectOfType<pisosShip>().transform.forward) < 0.01f);
     }
 
     [Fact]

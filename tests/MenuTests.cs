@@ -43,6 +43,12 @@ public class MenuTests
         Assert.False(Play.Shown("car0"));
         Play.Run("call menuGame.ChangeItem 1", "call menuGame.ChangeItem 1");
         Assert.Equal("rubber ring", Play.Text("itemDescription"));
+
+        Play.Load("menu", ("idSkin", 2), ("boughtSkin2", 1), ("idCar", 1), ("boughtCar1", 1));
+        Assert.Equal("superhero", Play.Text("itemDescription"));
+        Assert.Equal("PLAY", Play.Text("btnSelectText"));
+        Play.Run("call menuGame.ChangeMode false", "call menuGame.ChangeItem 1");
+        Assert.Equal(new[] { false, false, true }, menuGame.Instance.cars.Select(c => c.activeSelf));
     }
 
     [Fact]
