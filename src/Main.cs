@@ -159,7 +159,7 @@ public static class Program
         player.plInTube2 = Obj("plInTube2", inTube.transform).transform;
         gc.playerShipBox = Obj("playerShipBox", player.plInTube2);
         gc.playerPrefab = Ship();
-        Obj("pisosShip").AddComponent<pisosShip>().speedTr = rider.transform;
+        Obj("shipHeading").AddComponent<shipHeading>().speedTr = rider.transform;
 
         // The tube obstacle and a nitro pickup lie on the first piece, one to each side.
         Transform firstPiece = Obj("firstPiece").transform;

@@ -311,8 +311,8 @@ public class GameTests
         Assert.NotEqual(alpha, shield.color.a);
         Assert.InRange(shield.color.a, 0.29f, 1.01f);
         Assert.True(RenderSettings.fogEndDistance > fog);
-        Assert.NotEqual(Quaternion.identity, Object.FindObjectOfType<pisosShip>().transform.rotation);
-        Assert.True(Vector3.Distance(gc.player.transform.forward, Object.FindObjectOfType<pisosShip>().transform.forward) < 0.01f);
+        Assert.NotEqual(Quaternion.identity, Object.FindObjectOfType<shipHeading>().transform.rotation);
+        Assert.True(Vector3.Distance(gc.player.transform.forward, Object.FindObjectOfType<shipHeading>().transform.forward) < 0.01f);
     }
 
     [Fact]

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class pisosShip : MonoBehaviour {
+public class shipHeading : MonoBehaviour {
 
     public Transform speedTr;
 
