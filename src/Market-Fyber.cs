@@ -294,13 +294,13 @@ public class menuGame : MonoBehaviour {
 			if(previousTube!=null)
 			{
 				Destroy(previousTube.GetComponent<EndBlock>().previousBlock);
-				GameObject tube = Instantiate(glassTube, previousTube.GetComponent<EndBlock>().imEnder.position, previousTube.GetComponent<EndBlock>().imEnder.rotation) as GameObject;
+				GameObject tube = Instantiate(glassTube, previousTube.GetComponent<EndBlock>().imEnder.position, previousTube.GetComponent<EndBlock>().imEnder.rotation);
 				tube.GetComponent<EndBlock>().previousBlock = previousTube;
 				previousTube = tube;
 			} else {
 				// On the first hit there is no spawned tube yet, so the tube whose trigger was
 				// entered becomes the back link.
-				GameObject tube = Instantiate(glassTube, coll.transform.parent.GetComponent<EndBlock>().imEnder.position, coll.transform.parent.GetComponent<EndBlock>().imEnder.rotation) as GameObject;
+				GameObject tube = Instantiate(glassTube, coll.transform.parent.GetComponent<EndBlock>().imEnder.position, coll.transform.parent.GetComponent<EndBlock>().imEnder.rotation);
 				tube.GetComponent<EndBlock>().previousBlock = coll.transform.parent.gameObject;
 				previousTube = tube;
 			}

@@ -151,7 +151,7 @@ public class MenuManager : MonoBehaviour
 
             for (int i = 2; i <= LevelMax; i++)
             {
-                GameObject go = Instantiate(LevelButton) as GameObject;        // переменная game object для создаваемого уровня
+                GameObject go = Instantiate(LevelButton);                      // переменная game object для создаваемого уровня
 
                 go.transform.parent = PanelLevels.transform;                   // задаем родителем каждый созданный объект - родителем является панель с уровнями
                 go.name = "btnLevel" + i;                                      // задаем объекту имя "btnLevel"+i (i - номер уровня/этапа)

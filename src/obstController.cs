@@ -41,7 +41,7 @@ public class obstController : MonoBehaviour {
             // The step sets i to 1 or 2, so the loop body runs exactly once.
             for (int i = 0; i < 1; i = Random.Range(0, 2), i++)
             {
-                GameObject cloud = Instantiate(prizes[Random.Range(0, prizes.Length)], transform.position, Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z)) as GameObject;
+                GameObject cloud = Instantiate(prizes[Random.Range(0, prizes.Length)], transform.position, Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z));
                 cloud.transform.parent = transform;
 
                 int ang = Random.Range(0, 360);

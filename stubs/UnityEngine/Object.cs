@@ -46,6 +46,16 @@ namespace UnityEngine
             return clone;
         }
 
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)Instantiate((Object)original);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            return (T)Instantiate((Object)original, position, rotation);
+        }
+
         // The object goes at the end of the frame.
         public static void Destroy(Object obj)
         {
