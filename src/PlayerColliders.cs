@@ -29,8 +29,7 @@ public class PlayerColliders : MonoBehaviour {
                 // resets it to 0.
                 if (PlayerPrefs.GetInt("lanridor") < 2)
                 {
-                    int x = PlayerPrefs.GetInt("lanridor") + 1;
-                    PlayerPrefs.SetInt("lanridor",x);
+                    PlayerPrefs.SetInt("lanridor",PlayerPrefs.GetInt("lanridor") + 1);
                 }
                 else
                 {

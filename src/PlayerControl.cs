@@ -235,15 +235,14 @@ public class PlayerControl : MonoBehaviour
 
         // движение игрока в трубе
      
-        float xx = rotateValue;
         // Places the rider on an ellipse whose bottom is 0. At rotateValue 1.9: x ≈ 1.42, y ≈
         // 0.16.
-        Vector3 pos = new Vector3(Mathf.Sin(xx) * 1.5f, -Mathf.Cos(xx) * 0.5f, 0);
+        Vector3 pos = new Vector3(Mathf.Sin(rotateValue) * 1.5f, -Mathf.Cos(rotateValue) * 0.5f, 0);
 
         plInTube.transform.localPosition = pos;
 
         // Snaps tiny offsets to centre so the position does not jitter around zero.
-        if (Mathf.Abs(xx) < 0.01f) { rotateValue = 0; }
+        if (Mathf.Abs(rotateValue) < 0.01f) { rotateValue = 0; }
 
         // Tilt is 20 degrees per unit, up to about 38 degrees at the 1.9 limit.
         plInTube2.transform.localRotation = Quaternion.Euler(0, 0, rotateValue * 20f);
