@@ -442,8 +442,8 @@ public class GameController : MonoBehaviour
             // the next piece matches the new orientation.
             if (previousBlock.type == SliderPart.direct && isCurrentSliderDirect)
             {
-                float rand2 = UnityEngine.Random.Range(0f, 1f);
-                if (rand2 < 0.2f)
+                float rand = UnityEngine.Random.Range(0f, 1f);
+                if (rand < 0.2f)
                 {
                     bool isHard = (UnityEngine.Random.Range(0, 2) == 0);
                     bool isDirToDown = (UnityEngine.Random.Range(0, 2) == 0);
@@ -457,7 +457,7 @@ public class GameController : MonoBehaviour
                     }
                     previousBlock = SpawnSlider(GetPartByType(isCurrentSliderDirect, isDirToDown, isHard, true));
                 }
-                else if (rand2 < 0.35f)
+                else if (rand < 0.35f)
                 {
                     previousBlock = SpawnSlider(GetPartByType(isCurrentSliderDirect, true, false, false));
 
@@ -471,8 +471,8 @@ public class GameController : MonoBehaviour
             }
             else if (previousBlock.type == SliderPart.direct && !isCurrentSliderDirect)
             {
-                float rand2 = UnityEngine.Random.Range(0f, 1f);
-                if (rand2 < 0.05f)
+                float rand = UnityEngine.Random.Range(0f, 1f);
+                if (rand < 0.05f)
                 {
                     bool isDirToDown = (UnityEngine.Random.Range(0, 2) == 0);
                     previousBlock = SpawnSlider(GetPartByType(isCurrentSliderDirect, true, false, false));
@@ -481,12 +481,12 @@ public class GameController : MonoBehaviour
                     // soft turn at random.
                     previousBlock = SpawnSlider(GetPartByType(isCurrentSliderDirect, true, isDirToDown, true));
                 }
-                else if (rand2 < 0.1f)
+                else if (rand < 0.1f)
                 {
                     bool isHard = (UnityEngine.Random.Range(0, 2) == 0);
                     previousBlock = SpawnSlider(GetPartByType(isCurrentSliderDirect, false, isHard, true));
                 }
-                else if (rand2 < 0.3f)
+                else if (rand < 0.3f)
                 {
                     previousBlock = SpawnSlider(GetPartByType(isCurrentSliderDirect, true, false, false));
 
@@ -501,8 +501,8 @@ public class GameController : MonoBehaviour
             else if (previousBlock.type == SliderPart.softDirect || previousBlock.type == SliderPart.hardDirect ||
                      previousBlock.type == SliderPart.softDown || previousBlock.type == SliderPart.hardDown)
             {
-                float rand2 = UnityEngine.Random.Range(0f, 1f);
-                if (rand2 < 0.2f)
+                float rand = UnityEngine.Random.Range(0f, 1f);
+                if (rand < 0.2f)
                 {
                     bool isHard = (UnityEngine.Random.Range(0, 2) == 0);
                     bool isDirToDown = (UnityEngine.Random.Range(0, 2) == 0);
@@ -514,11 +514,11 @@ public class GameController : MonoBehaviour
                     }
                     previousBlock = SpawnSlider(GetPartByType(isCurrentSliderDirect, isDirToDown, isHard, true));
                 }
-                else if (rand2 < 0.7f)
+                else if (rand < 0.7f)
                 {
                     previousBlock = SpawnSlider(SliderPart.direct);
                 }
-                else if (rand2 < 0.8f)
+                else if (rand < 0.8f)
                 {
                     bool isHard = (UnityEngine.Random.Range(0, 2) == 0);
 
@@ -668,7 +668,7 @@ public class GameController : MonoBehaviour
         return end;
     }
 
-    public void SpawnItemAt(Transform transform) {
+    public void SpawnItemAt(Transform wayPoint) {
         // Coin/hazard rhythm: the value climbs 0.03-0.08 per waypoint and spawns coins while
         // positive. Starting at -0.5 it takes roughly 7-17 waypoints before the first coin. Past 1
         // it drops by 1-2, giving a negative stretch where hazards can appear again.
@@ -701,7 +701,7 @@ public class GameController : MonoBehaviour
         if (go != null)
         {
 
-            go.transform.SetParent(transform);
+            go.transform.SetParent(wayPoint);
             if (go.GetComponent<Obstacle>().type == Obstacle.ObstacleType.Wall)
             {
                 go.transform.localPosition = new Vector3(0, 0, 0);
