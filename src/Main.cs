@@ -201,9 +201,9 @@ public static class Program
         EndBlock end = piece.AddComponent<EndBlock>();
         end.wayPoints = new Transform[5];
         Vector3 pos = Vector3.zero;
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < end.wayPoints.Length; i++)
         {
-            pos += Quaternion.Euler(pitch * (i + 0.5f) / 5, yaw * (i + 0.5f) / 5, 0) * Vector3.forward * 4;
+            pos += Quaternion.Euler(pitch * (i + 0.5f) / end.wayPoints.Length, yaw * (i + 0.5f) / end.wayPoints.Length, 0) * Vector3.forward * 4;
             end.wayPoints[i] = Obj("wayPoint" + i, piece.transform, pos).transform;
         }
         end.imEnder = Obj("imEnder", piece.transform, pos).transform;
@@ -270,7 +270,7 @@ public static class Program
     static GameObject[] Elements(string name, Transform parent)
     {
         GameObject[] elements = new GameObject[3];
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < elements.Length; i++)
         {
             elements[i] = Obj(name + i, parent);
             elements[i].AddComponent<Image>();

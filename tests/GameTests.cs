@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
 
-// The "game" scene's jobs (G1-G11), through the start's own scene and the host's commands.
+// The "game" scene's jobs, through the start's own scene and the host's commands.
 public class GameTests
 {
     static GameObject Drop(Object prefab, GameController gc)

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The "menu" scene's jobs (M1-M6, L1-L4), through the start's own scene and the host's commands.
+// The "menu" scene's jobs, through the start's own scene and the host's commands.
 public class MenuTests
 {
     [Fact]
