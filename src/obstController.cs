@@ -41,15 +41,15 @@ public class obstController : MonoBehaviour {
             // The step sets i to 1 or 2, so the loop body runs exactly once.
             for (int i = 0; i < 1; i = Random.Range(0, 2), i++)
             {
-                GameObject cloud = Instantiate(prizes[Random.Range(0, prizes.Length)], transform.position, Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z));
-                cloud.transform.parent = transform;
+                GameObject prize = Instantiate(prizes[Random.Range(0, prizes.Length)], transform.position, Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z));
+                prize.transform.parent = transform;
 
                 int ang = Random.Range(0, 360);
 
-                cloud.transform.localRotation = Quaternion.Euler(cloud.transform.localRotation.eulerAngles.x, cloud.transform.localRotation.eulerAngles.y, cloud.transform.localRotation.eulerAngles.z+ang);
+                prize.transform.localRotation = Quaternion.Euler(prize.transform.localRotation.eulerAngles.x, prize.transform.localRotation.eulerAngles.y, prize.transform.localRotation.eulerAngles.z+ang);
                 // The integer range gives -5, -4 or -3, so the prize sits 3 to 5 units back along
                 // local z.
-                cloud.transform.localPosition = new Vector3(cloud.transform.localPosition.x, cloud.transform.localPosition.y, cloud.transform.localPosition.z + Random.Range(-5, -2));
+                prize.transform.localPosition = new Vector3(prize.transform.localPosition.x, prize.transform.localPosition.y, prize.transform.localPosition.z + Random.Range(-5, -2));
             }
         }
     }

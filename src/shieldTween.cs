@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public class shieldTween : MonoBehaviour {
 
     bool isDown;
-    float forceAmount;
+    float alpha;
     Image im;
     Color startColor;
     // Use this for initialization
@@ -18,20 +18,20 @@ public class shieldTween : MonoBehaviour {
         // Alpha ping-pongs between 0.3 and 1 at one unit per second. The first rise starts from 0.
         if (!isDown)
         {
-            forceAmount += Time.deltaTime;
-            if (forceAmount >= 1)
+            alpha += Time.deltaTime;
+            if (alpha >= 1)
             {
                 isDown = !isDown;
             }
         }
         else
         {
-            forceAmount -= Time.deltaTime;
-            if (forceAmount <= 0.3f)
+            alpha -= Time.deltaTime;
+            if (alpha <= 0.3f)
             {
                 isDown = !isDown;
             }
         }
-        im.color = new Color(startColor.r, startColor.g, startColor.b, forceAmount);
+        im.color = new Color(startColor.r, startColor.g, startColor.b, alpha);
     }
 }
